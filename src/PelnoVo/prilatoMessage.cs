@@ -75,7 +75,10 @@ namespace PelnoVo
             long bytesTicks = reader.ReadInt64();
             DateTime timeStamp = new DateTime(bytesTicks);
 
-            return new prilatoMessage(bToPRILATO, iRequestID, arg1, arg2);
+            prilatoMessage msg = new prilatoMessage(bToPRILATO, iRequestID, arg1, arg2);
+            msg.bIsValid = bIsValid;
+            msg.timeStamp = timeStamp;
+            return msg;
         }
     }
 }

@@ -111,9 +111,11 @@ namespace TrayCopyAgent
         // Event called when the user clicks on the Run menu item
         private void Run_Click(object sender, EventArgs e)
         {
-            // The icon changes whatever the worker does with the request.
+            // The icon changes whatever the worker does with the request. A missing folder is told
+            // as at start.
             m_icon.Icon = Properties.Resources.CopyRun;
-            m_worker.run();
+            if (!m_worker.run())
+                m_icon.ShowBalloonTip(1, "CONFIG ERROR", "PLEASE CHECK COPYAGENT CONFIGURATION : RUN ERROR", ToolTipIcon.Error);
         }
 
         // FUNCTION Pause_Click
