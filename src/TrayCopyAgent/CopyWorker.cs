@@ -173,7 +173,8 @@ namespace TrayCopyAgent
 
         /// <summary>
         /// On the UI thread: logs the state (errors always, the rest with LOGALL), tells the
-        /// listeners and refreshes the status window. A scan's states are queued to that thread.
+        /// listeners and refreshes the status window while it is shown. A scan's states are queued
+        /// to that thread.
         /// </summary>
         private void raise(eWorkerState ae_state, string as_message, object ax_obj)
         {
@@ -194,7 +195,9 @@ namespace TrayCopyAgent
             if (lx_handler != null)
                 lx_handler(ae_state, as_message, ax_obj);
 
-            m_statusWindow.wf_update(storeLine(), statusRows());
+            // A hidden window is filled when showStatus shows it.
+            if (m_statusWindow.Visible)
+                m_statusWindow.wf_update(storeLine(), statusRows());
         }
 
         #endregion
