@@ -321,8 +321,7 @@ namespace TrayCopyAgent
 
                 case CopyWorker.eWorkerState.wStoreCopyFailed:
                     m_CopyWorkerTranscoding = false;
-                    m_CopyAlarmActive = false;
-                    m_NotifyIcon.ShowBalloonTip(1, "Copy", "Completed " + (string)obj, ToolTipIcon.Info);
+                    m_NotifyIcon.ShowBalloonTip(1, "Copy", "Copy FAILED: " + StatusMessage + " " + (string)obj, ToolTipIcon.Error);
 
                     // The alarm window is raised only when free-space monitoring is enabled. The
                     // flag stays set until an open, run, pause, finished or quit state clears it.

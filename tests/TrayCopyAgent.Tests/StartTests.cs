@@ -57,6 +57,12 @@ namespace TrayCopyAgent.Tests
 
                     Ui.Control<Button>(lx_alarm, "buttonOK").PerformClick();
                     Assert.False(lx_alarm.Visible);
+                    lx_icon.cwCallback(CopyWorker.eWorkerState.wStoreCopyFailed, "NO ROOM", "a.mp4");
+                    Assert.False(Ui.PumpUntil(() => lx_alarm.Visible, 500));
+
+                    lx_icon.cwCallback(CopyWorker.eWorkerState.wStoreCopyFinished, "", "b.mp4");
+                    lx_icon.cwCallback(CopyWorker.eWorkerState.wStoreCopyFailed, "NO ROOM", "a.mp4");
+                    Assert.True(Ui.PumpUntil(() => lx_alarm.Visible));
                     lx_icon.m_stop();
                 }
             }
