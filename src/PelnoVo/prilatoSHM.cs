@@ -9,7 +9,7 @@ namespace PelnoVo
     /// A single message slot in a named 1024-byte shared-memory block. Only one request can be
     /// pending at a time.
     /// </summary>
-    class prilatoSHM
+    class prilatoSHM : IDisposable
     {
         const int MMF_MAX_SIZE = 1024;
         const int MMF_VIEW_SIZE = 1024;
@@ -49,13 +49,19 @@ namespace PelnoVo
         }
 
         /// <summary>
-        /// There is no Dispose, so the view and mapping are released only when this object is
-        /// finalized.
+        /// Releases the view and mapping of a slot that was not disposed.
         /// </summary>
         ~prilatoSHM()
         {
             m_MemoryMappedViewStream.Close();
             m_MemoryMappedFile.Dispose();
+        }
+
+        public void Dispose()
+        {
+            m_MemoryMappedViewStream.Close();
+            m_MemoryMappedFile.Dispose();
+            GC.SuppressFinalize(this);
         }
 
         private void clearMessage()

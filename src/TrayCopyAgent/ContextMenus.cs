@@ -181,6 +181,7 @@ namespace TrayCopyAgent
                     m_options.saveREG();
                     m_worker.updateConfig(m_options);
                 }
+                configuration.Dispose();
 
                 isConfigLoaded = false;
             }
@@ -197,6 +198,7 @@ namespace TrayCopyAgent
                 isAboutLoaded = true;
                 AboutBox aboutBox = new AboutBox(ref m_options,m_bRemote);
                 aboutBox.ShowDialog();
+                aboutBox.Dispose();
                 isAboutLoaded = false;
             }
 

@@ -167,6 +167,14 @@ namespace TrayCopyAgent
         }
 
         /// <summary>
+        /// The tray text takes at most 63 characters, so a text with a long folder is cut to fit.
+        /// </summary>
+        private static string trayText(string as_text)
+        {
+            return (as_text.Length > 63) ? as_text.Substring(0, 63) : as_text;
+        }
+
+        /// <summary>
         /// Displays the icon in the system tray.
         /// </summary>
         public void Display()
@@ -216,7 +224,7 @@ namespace TrayCopyAgent
                 {
                     if (m_CopyWorker.pause())
                     {
-                        m_NotifyIcon.Text = "CopyAgent : PAUSED [" + ix_options.gs_monitorFolder + "]";
+                        m_NotifyIcon.Text = trayText("CopyAgent : PAUSED [" + ix_options.gs_monitorFolder + "]");
 
                         m_NotifyIcon.ShowBalloonTip(1,
                                                     "AUTO-RUN DISABLED",
@@ -237,7 +245,7 @@ namespace TrayCopyAgent
                 {
                     if (m_CopyWorker.run())
                     {
-                        m_NotifyIcon.Text = "CopyAgent : Active [" + ix_options.gs_monitorFolder + "]";
+                        m_NotifyIcon.Text = trayText("CopyAgent : Active [" + ix_options.gs_monitorFolder + "]");
                     }
                     else
                     {
@@ -426,14 +434,14 @@ namespace TrayCopyAgent
                         else
                         {
                             m_NotifyIcon.Icon = TrayCopyAgent.Properties.Resources.CopyWaiting;
-                            m_NotifyIcon.Text = "CopyAgent : Monitoring [" + ix_options.gs_monitorFolder + "]";
+                            m_NotifyIcon.Text = trayText("CopyAgent : Monitoring [" + ix_options.gs_monitorFolder + "]");
                         }
                     }
                     else
                         if (m_CopyWorkerOpen)
                         {
                             m_NotifyIcon.Icon = TrayCopyAgent.Properties.Resources.CopyPaused;
-                            m_NotifyIcon.Text = "CopyAgent : PAUSED [" + ix_options.gs_monitorFolder + "]";
+                            m_NotifyIcon.Text = trayText("CopyAgent : PAUSED [" + ix_options.gs_monitorFolder + "]");
                         }
                         else
                         {

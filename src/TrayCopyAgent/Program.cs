@@ -36,7 +36,8 @@ namespace TrayCopyAgent
 
                 // Make sure the application runs!
                 Application.Run();
-                GC.KeepAlive(listener);
+                if (listener != null)
+                    listener.Dispose();
             }
         }
     }

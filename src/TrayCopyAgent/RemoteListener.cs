@@ -27,7 +27,7 @@ namespace TrayCopyAgent
     /// on the UI thread; each request (bToPRILATO false) is answered in the slot under the same id
     /// with bToPRILATO true.
     /// </summary>
-    class RemoteListener
+    class RemoteListener : IDisposable
     {
         private ProcessIcon m_icon;
         private prilatoSHM m_shm;
@@ -42,6 +42,15 @@ namespace TrayCopyAgent
             ix_pollTimer.Interval = 100;
             ix_pollTimer.Tick += new EventHandler(ix_pollTimer_Tick);
             ix_pollTimer.Enabled = true;
+        }
+
+        /// <summary>
+        /// Ends the polling and releases the slot.
+        /// </summary>
+        public void Dispose()
+        {
+            ix_pollTimer.Dispose();
+            m_shm.Dispose();
         }
 
         private void ix_pollTimer_Tick(object sender, EventArgs e)

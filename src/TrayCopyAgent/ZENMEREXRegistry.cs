@@ -124,8 +124,7 @@ namespace TrayCopyAgent
 
         /// <summary>
         /// Opens the key read-only. If the key or value is missing, the default comes back as
-        /// given, so callers must pass a string their own parser accepts. The early returns leave
-        /// the opened subkey unclosed.
+        /// given, so callers must pass a string their own parser accepts.
         /// </summary>
         private static string getString(RegistryKey lx_regKey, string a_keyPath, string a_keyName, string a_default)
         {
@@ -139,6 +138,7 @@ namespace TrayCopyAgent
             object o = rgkLocal.GetValue(a_keyName);
             if (o == null)
             {
+                rgkLocal.Close();
                 return a_default;
             }
             str = o.ToString();
@@ -185,6 +185,8 @@ namespace TrayCopyAgent
                 }
                 catch (Exception exx)
                 {
+                    if (rgkSrch != null)
+                        rgkSrch.Close();
                     System.Windows.Forms.MessageBox.Show(
                         "deleteKey(" + a_keyPath + ", " + a_keyName + ")\n" +
                         "Error 1: " + ex.Message + "\n" +
@@ -323,8 +325,9 @@ namespace TrayCopyAgent
         }
 
         /// <summary>
-        /// The text is parsed as a 32-bit unsigned value and then widened to ulong. A negative
-        /// default or stored text above UInt32.MaxValue throws OverflowException.
+        /// The text is parsed as a 32-bit unsigned value and then widened to ulong. A DWORD with the
+        /// high bit set comes back from the registry as a negative Int32, so negative text is taken
+        /// as its 32-bit pattern. Text outside both Int32 and UInt32 range throws OverflowException.
         /// </summary>
         public static ulong getDWORD(ZENMEREX_REGKEY regKey, string a_keyPath, string a_keyName, Int64 a_default)
         {
@@ -332,7 +335,7 @@ namespace TrayCopyAgent
             ulong u;
 
             str = getString(regKey, a_keyPath, a_keyName, a_default.ToString());
-            u = Convert.ToUInt32(str);
+            u = str.StartsWith("-") ? unchecked((uint)Convert.ToInt32(str)) : Convert.ToUInt32(str);
             return u;
         }
 
@@ -341,7 +344,7 @@ namespace TrayCopyAgent
             ulong u;
 
             string str = getString(regKey, a_keyPath, a_keyName, a_default.ToString());
-            u = Convert.ToUInt32(str);
+            u = str.StartsWith("-") ? unchecked((uint)Convert.ToInt32(str)) : Convert.ToUInt32(str);
             return u;
         }
 
@@ -354,7 +357,7 @@ namespace TrayCopyAgent
             ulong u;
 
             str = getString(regKey, a_keyPath, a_keyName, "0");
-            u = Convert.ToUInt32(str);
+            u = str.StartsWith("-") ? unchecked((uint)Convert.ToInt32(str)) : Convert.ToUInt32(str);
             return u;
         }
 
@@ -363,7 +366,7 @@ namespace TrayCopyAgent
             ulong u;
 
             string str = getString(regKey, a_keyPath, a_keyName, "0");
-            u = Convert.ToUInt32(str);
+            u = str.StartsWith("-") ? unchecked((uint)Convert.ToInt32(str)) : Convert.ToUInt32(str);
             return u;
         }
     }

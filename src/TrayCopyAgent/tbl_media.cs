@@ -386,14 +386,16 @@ namespace TrayCopyAgent
         /// <summary>
         /// Writes this single record as the whole list file. Exactly one backup is kept: an
         /// existing ".old" is deleted, then the current file is renamed to it before the new file
-        /// is written. If the save then fails, only the ".old" copy is left on disk.
+        /// is written. If the save then fails, the ".old" copy is put back and the record stays dirty.
         /// </summary>
         public void saveMediainfoToFile(string aFile)
         {
+            bool lb_renamed = false;
             if(File.Exists(aFile))
             {
                 if(File.Exists(aFile + ".old")) File.Delete(aFile + ".old");
                 File.Move(aFile, aFile + ".old");
+                lb_renamed = true;
             }
             else
             {
@@ -413,14 +415,18 @@ namespace TrayCopyAgent
             try
             {
                 tZoom1Doc.Save(aFile);
+                ib_dirty = false;
             }
             catch
             {
+                if (lb_renamed)
+                {
+                    File.Delete(aFile);
+                    File.Move(aFile + ".old", aFile);
+                }
                 MessageBox.Show("Unable to save mediaRecords in " + aFile + ".", "Save mediaRecord Failed", MessageBoxButtons.OK, MessageBoxIcon.Exclamation, MessageBoxDefaultButton.Button1);
 
             }
-            // This runs even when the save failed and the message was shown.
-            ib_dirty = false;
 
 
         }
@@ -681,9 +687,9 @@ namespace TrayCopyAgent
                     }
                 }
             }
-            // The result is always false, whatever was found. The constructors store this result
-            // in ib_dirty after the probe has run.
-            return false;
+            // The constructors store this result in ib_dirty after the probe has run, so it carries
+            // what the probe has marked.
+            return ib_dirty;
         }
         #endregion  // Object private functions
 

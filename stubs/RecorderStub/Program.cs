@@ -74,6 +74,7 @@ namespace RecorderStub
 
             // The process ends with the agent: after quit, or when the agent is exited from its menu.
             lx_agent.Join();
+            lx_shm.Dispose();
             Console.WriteLine("agent ended");
             return 0;
         }

@@ -160,6 +160,7 @@ namespace TrayCopyAgent.Tests
         public void FinishedRecordingsAreNotCopiedAgainAfterARestart()
         {
             m_box.Write("kept.mp4", 100);
+            Assert.True(new tbl_media(true, m_box.Watch, "kept.mp4").dirty);
             CopyWorker lx_first = Start(m_box.CopyOptions());
             lx_first.scan();
             lx_first.scan();

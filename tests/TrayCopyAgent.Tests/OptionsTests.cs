@@ -52,6 +52,10 @@ namespace TrayCopyAgent.Tests
             lx_read.saveOption("targetFolder");
             Assert.Equal("/rec/other", Load().gs_targetFolder);
             Assert.Equal(0, Load().gi_enc_quality);
+
+            // A DWORD with the high bit set reads back as its unsigned value.
+            Registry.SetValue(@"HKEY_CURRENT_USER\" + TEST_BASE, "dw", unchecked((int)0x80000001), RegistryValueKind.DWord);
+            Assert.Equal(0x80000001UL, ZENMEREXRegistry.getDWORD("HKCU", TEST_BASE, "dw"));
         }
 
         [Fact]

@@ -30,6 +30,8 @@ namespace TrayCopyAgent.Tests
             {
                 Assert.Equal(0, StatusAtStart("", ""));
                 Assert.Equal(1, StatusAtStart(lx_box.Watch, lx_box.Target));
+                string ls_long = Directory.CreateDirectory(Path.Combine(lx_box.Watch, new string('r', 60))).FullName;
+                Assert.Equal(1, StatusAtStart(ls_long, lx_box.Target));
 
                 File.WriteAllText(Path.Combine(lx_box.Watch, "____TCA.RUN"), "");
                 Assert.Equal(2, StatusAtStart(lx_box.Watch, lx_box.Target));

@@ -24,7 +24,6 @@ namespace TrayCopyAgent.Tests
 
         public Sandbox()
         {
-            // Short, since the tray text that holds the folder takes at most 63 characters.
             Root = Path.Combine(Path.GetTempPath(), "tca-" + Guid.NewGuid().ToString("N").Substring(0, 8));
             Watch = Directory.CreateDirectory(Path.Combine(Root, "watch")).FullName;
             Target = Directory.CreateDirectory(Path.Combine(Root, "target")).FullName;
