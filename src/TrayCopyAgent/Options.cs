@@ -306,108 +306,108 @@ namespace TrayCopyAgent
             switch (a_option)
             {
                 case "startWidth":
-                    ZENMEREXRegistry.setLong(gs_registry_key, gs_registry_base, "gl_startWidth", (object)gl_startWidth);
+                    ZENMEREXRegistry.setLong(gs_registry_key, gs_registry_base, "gl_startWidth", gl_startWidth);
                     break;
                 case "startHeight":
-                    ZENMEREXRegistry.setLong(gs_registry_key, gs_registry_base, "gl_startHeight", (object)gl_startHeight);
+                    ZENMEREXRegistry.setLong(gs_registry_key, gs_registry_base, "gl_startHeight", gl_startHeight);
                     break;
                 case "startX":
-                    ZENMEREXRegistry.setLong(gs_registry_key, gs_registry_base, "gl_startX", (object)gl_startX);
+                    ZENMEREXRegistry.setLong(gs_registry_key, gs_registry_base, "gl_startX", gl_startX);
                     break;
                 case "startY":
-                    ZENMEREXRegistry.setLong(gs_registry_key, gs_registry_base, "gl_startY", (object)gl_startY);
+                    ZENMEREXRegistry.setLong(gs_registry_key, gs_registry_base, "gl_startY", gl_startY);
                     break;
                 // The registry value is named gl_lastRun, while the field is gl_lastrun. The names
                 // must stay as they are to match loadFromRegistry.
                 case "lastRun":
-                    ZENMEREXRegistry.setLong(gs_registry_key, gs_registry_base, "gl_lastRun", (object)gl_lastrun);
+                    ZENMEREXRegistry.setLong(gs_registry_key, gs_registry_base, "gl_lastRun", gl_lastrun);
                     break;
                 // "smart" writes all six usage counters in one call.
                 case "smart":
-                    ZENMEREXRegistry.setLong(gs_registry_key, gs_registry_base, "gl_powerCycleCount", (object)gl_powerCycleCount);
-                    ZENMEREXRegistry.setLong(gs_registry_key, gs_registry_base, "gl_lastService", (object)gl_lastService);
-                    ZENMEREXRegistry.setLong(gs_registry_key, gs_registry_base, "gl_powerOnHours", (object)gl_powerOnHours);
-                    ZENMEREXRegistry.setLong(gs_registry_key, gs_registry_base, "gl_serviceInterval", (object)gl_serviceInterval);
-                    ZENMEREXRegistry.setLong(gs_registry_key, gs_registry_base, "gl_recordHours", (object)gl_recordHours);
-                    ZENMEREXRegistry.setLong(gs_registry_key, gs_registry_base, "gl_encodeHours", (object)gl_encodeHours);
+                    ZENMEREXRegistry.setLong(gs_registry_key, gs_registry_base, "gl_powerCycleCount", gl_powerCycleCount);
+                    ZENMEREXRegistry.setLong(gs_registry_key, gs_registry_base, "gl_lastService", gl_lastService);
+                    ZENMEREXRegistry.setLong(gs_registry_key, gs_registry_base, "gl_powerOnHours", gl_powerOnHours);
+                    ZENMEREXRegistry.setLong(gs_registry_key, gs_registry_base, "gl_serviceInterval", gl_serviceInterval);
+                    ZENMEREXRegistry.setLong(gs_registry_key, gs_registry_base, "gl_recordHours", gl_recordHours);
+                    ZENMEREXRegistry.setLong(gs_registry_key, gs_registry_base, "gl_encodeHours", gl_encodeHours);
                     break;
                 case "gl_powerCycleCount":
                 case "powerCycleCount":
-                    ZENMEREXRegistry.setLong(gs_registry_key, gs_registry_base, "gl_powerCycleCount", (object)gl_powerCycleCount);
+                    ZENMEREXRegistry.setLong(gs_registry_key, gs_registry_base, "gl_powerCycleCount", gl_powerCycleCount);
                     break;
                 case "gl_lastService":
                 case "lastService":
-                    ZENMEREXRegistry.setLong(gs_registry_key, gs_registry_base, "gl_lastService", (object)gl_lastService);
+                    ZENMEREXRegistry.setLong(gs_registry_key, gs_registry_base, "gl_lastService", gl_lastService);
                     break;
                 case "gl_powerOnHours":
                 case "powerOnHours":
-                    ZENMEREXRegistry.setLong(gs_registry_key, gs_registry_base, "gl_powerOnHours", (object)gl_powerOnHours);
+                    ZENMEREXRegistry.setLong(gs_registry_key, gs_registry_base, "gl_powerOnHours", gl_powerOnHours);
                     break;
                 case "gl_serviceInterval":
                 case "serviceInterval":
-                    ZENMEREXRegistry.setLong(gs_registry_key, gs_registry_base, "gl_serviceInterval", (object)gl_serviceInterval);
+                    ZENMEREXRegistry.setLong(gs_registry_key, gs_registry_base, "gl_serviceInterval", gl_serviceInterval);
                     break;
                 case "gl_recordHours":
                 case "recordHours":
-                    ZENMEREXRegistry.setLong(gs_registry_key, gs_registry_base, "gl_recordHours", (object)gl_recordHours);
+                    ZENMEREXRegistry.setLong(gs_registry_key, gs_registry_base, "gl_recordHours", gl_recordHours);
                     break;
                 case "gl_encodeHours":
                 case "encodeHours":
-                    ZENMEREXRegistry.setLong(gs_registry_key, gs_registry_base, "gl_encodeHours", (object)gl_encodeHours);
+                    ZENMEREXRegistry.setLong(gs_registry_key, gs_registry_base, "gl_encodeHours", gl_encodeHours);
                     break;
                 case "monitorFolder":
-                    ZENMEREXRegistry.setString(gs_registry_key, gs_registry_base, "gs_monitorFolder", (object)gs_monitorFolder);
+                    ZENMEREXRegistry.setString(gs_registry_key, gs_registry_base, "gs_monitorFolder", gs_monitorFolder);
                     break;
                 case "targetFolder":
-                    ZENMEREXRegistry.setString(gs_registry_key, gs_registry_base, "gs_targetFolder", (object)gs_targetFolder);
+                    ZENMEREXRegistry.setString(gs_registry_key, gs_registry_base, "gs_targetFolder", gs_targetFolder);
                     break;
                 case "mode_batch":
-                    ZENMEREXRegistry.setBool(gs_registry_key, gs_registry_base, "gb_mode_batch", (object)gb_mode_batch);
+                    ZENMEREXRegistry.setBool(gs_registry_key, gs_registry_base, "gb_mode_batch", gb_mode_batch);
                     break;
                 case "mode_transcode":
-                    ZENMEREXRegistry.setBool(gs_registry_key, gs_registry_base, "gb_mode_transcode", (object)gb_mode_transcode);
+                    ZENMEREXRegistry.setBool(gs_registry_key, gs_registry_base, "gb_mode_transcode", gb_mode_transcode);
                     break;
                 case "batchSize":
-                    ZENMEREXRegistry.setLong(gs_registry_key, gs_registry_base, "gi_batchSize", (object)gi_batchSize);
+                    ZENMEREXRegistry.setLong(gs_registry_key, gs_registry_base, "gi_batchSize", gi_batchSize);
                     break;
                 case "log_enable":
-                    ZENMEREXRegistry.setBool(gs_registry_key, gs_registry_base, "gb_log_enable", (object)gb_log_enable);
+                    ZENMEREXRegistry.setBool(gs_registry_key, gs_registry_base, "gb_log_enable", gb_log_enable);
                     break;
                 case "log_all":
-                    ZENMEREXRegistry.setBool(gs_registry_key, gs_registry_base, "gb_log_all", (object)gb_log_all);
+                    ZENMEREXRegistry.setBool(gs_registry_key, gs_registry_base, "gb_log_all", gb_log_all);
                     break;
                 case "enc_hwassist":
-                    ZENMEREXRegistry.setString(gs_registry_key, gs_registry_base, "gs_enc_hwassist", (object)gs_enc_hwassist);
+                    ZENMEREXRegistry.setString(gs_registry_key, gs_registry_base, "gs_enc_hwassist", gs_enc_hwassist);
                     break;
                 case "enc_h265":
-                    ZENMEREXRegistry.setBool(gs_registry_key, gs_registry_base, "gb_enc_h265", (object)gb_enc_h265);
+                    ZENMEREXRegistry.setBool(gs_registry_key, gs_registry_base, "gb_enc_h265", gb_enc_h265);
                     break;
                 case "enc_res":
-                    ZENMEREXRegistry.setLong(gs_registry_key, gs_registry_base, "gi_enc_res", (object)gi_enc_res);
+                    ZENMEREXRegistry.setLong(gs_registry_key, gs_registry_base, "gi_enc_res", gi_enc_res);
                     break;
                 case "enc_quality":
-                    ZENMEREXRegistry.setLong(gs_registry_key, gs_registry_base, "gi_enc_quality", (object)gi_enc_quality);
+                    ZENMEREXRegistry.setLong(gs_registry_key, gs_registry_base, "gi_enc_quality", gi_enc_quality);
                     break;
                 case "action_deleteOnFinish":
-                    ZENMEREXRegistry.setBool(gs_registry_key, gs_registry_base, "gb_action_deleteOnFinish", (object)gb_action_deleteOnFinish);
+                    ZENMEREXRegistry.setBool(gs_registry_key, gs_registry_base, "gb_action_deleteOnFinish", gb_action_deleteOnFinish);
                     break;
                 case "mode_autoRun":
-                    ZENMEREXRegistry.setBool(gs_registry_key, gs_registry_base, "gb_mode_autoRun", (object)gb_mode_autoRun);
+                    ZENMEREXRegistry.setBool(gs_registry_key, gs_registry_base, "gb_mode_autoRun", gb_mode_autoRun);
                     break;
                 case "monitor_subfolders":
-                    ZENMEREXRegistry.setBool(gs_registry_key, gs_registry_base, "gb_monitor_subfolders", (object)gb_monitor_subfolders);
+                    ZENMEREXRegistry.setBool(gs_registry_key, gs_registry_base, "gb_monitor_subfolders", gb_monitor_subfolders);
                     break;
                 case "monitor_mp4":
-                    ZENMEREXRegistry.setBool(gs_registry_key, gs_registry_base, "gb_monitor_mp4", (object)gb_monitor_mp4);
+                    ZENMEREXRegistry.setBool(gs_registry_key, gs_registry_base, "gb_monitor_mp4", gb_monitor_mp4);
                     break;
                 case "monitor_mpg":
-                    ZENMEREXRegistry.setBool(gs_registry_key, gs_registry_base, "gb_monitor_mpg", (object)gb_monitor_mpg);
+                    ZENMEREXRegistry.setBool(gs_registry_key, gs_registry_base, "gb_monitor_mpg", gb_monitor_mpg);
                     break;
                 case "gb_mode_autoRun":
-                    ZENMEREXRegistry.setBool(gs_registry_key, gs_registry_base, "gb_mode_autoRun", (object)gb_mode_autoRun);
+                    ZENMEREXRegistry.setBool(gs_registry_key, gs_registry_base, "gb_mode_autoRun", gb_mode_autoRun);
                     break;
                 case "alarm_freeSpace":
-                    ZENMEREXRegistry.setBool(gs_registry_key, gs_registry_base, "gb_alarm_freeSpace", (object)gb_alarm_freeSpace);
+                    ZENMEREXRegistry.setBool(gs_registry_key, gs_registry_base, "gb_alarm_freeSpace", gb_alarm_freeSpace);
                     break;
 
 
@@ -435,7 +435,7 @@ namespace TrayCopyAgent
             if (!ZENMEREXRegistry.getBool(gs_registry_key, gs_registry_base + ".BAK", "bInUse", false))
             {
                 saveToRegistry(gs_registry_key, gs_registry_base + ".BAK");
-                ZENMEREXRegistry.setBool(gs_registry_key, gs_registry_base + ".BAK", "bInUse", (object)true);
+                ZENMEREXRegistry.setBool(gs_registry_key, gs_registry_base + ".BAK", "bInUse", true);
             }
         }
         /// <summary>
@@ -445,38 +445,38 @@ namespace TrayCopyAgent
         /// </summary>
         private bool saveToRegistry(string a_key, string a_keyPath)
         {
-            ZENMEREXRegistry.setLong(a_key, a_keyPath, "gl_startX", (object)gl_startX);
-            ZENMEREXRegistry.setLong(a_key, a_keyPath, "gl_startY", (object)gl_startY);
-            ZENMEREXRegistry.setLong(a_key, a_keyPath, "gl_startHeight", (object)gl_startHeight);
-            ZENMEREXRegistry.setLong(a_key, a_keyPath, "gl_startWidth", (object)gl_startWidth);
+            ZENMEREXRegistry.setLong(a_key, a_keyPath, "gl_startX", gl_startX);
+            ZENMEREXRegistry.setLong(a_key, a_keyPath, "gl_startY", gl_startY);
+            ZENMEREXRegistry.setLong(a_key, a_keyPath, "gl_startHeight", gl_startHeight);
+            ZENMEREXRegistry.setLong(a_key, a_keyPath, "gl_startWidth", gl_startWidth);
             // Stored as gl_lastRun to match the name read in loadFromRegistry.
-            ZENMEREXRegistry.setLong(a_key, a_keyPath, "gl_lastRun", (object)gl_lastrun);
-            ZENMEREXRegistry.setLong(a_key, a_keyPath, "gl_powerOnHours", (object)gl_powerOnHours);
-            ZENMEREXRegistry.setLong(a_key, a_keyPath, "gl_powerCycleCount", (object)gl_powerCycleCount);
-            ZENMEREXRegistry.setLong(a_key, a_keyPath, "gl_encodeHours", (object)gl_encodeHours);
-            ZENMEREXRegistry.setLong(a_key, a_keyPath, "gl_recordHours", (object)gl_recordHours);
-            ZENMEREXRegistry.setLong(a_key, a_keyPath, "gl_serviceInterval", (object)gl_serviceInterval);
-            ZENMEREXRegistry.setLong(a_key, a_keyPath, "gl_lastService", (object)gl_lastService);
-            ZENMEREXRegistry.setString(a_key, a_keyPath, "gs_logoImage", (object)gs_logoImage);
-            ZENMEREXRegistry.setString(a_key, a_keyPath, "gs_monitorFolder", (object)gs_monitorFolder);
-            ZENMEREXRegistry.setString(a_key, a_keyPath, "gs_targetFolder", (object)gs_targetFolder);
-            ZENMEREXRegistry.setBool(a_key, a_keyPath, "gb_log_enable", (object)gb_log_enable);
-            ZENMEREXRegistry.setBool(a_key, a_keyPath, "gb_log_all", (object)gb_log_all);
-            ZENMEREXRegistry.setBool(a_key, a_keyPath, "gb_mode_transcode", (object)gb_mode_transcode);
-            ZENMEREXRegistry.setBool(a_key, a_keyPath, "gb_mode_batch", (object)gb_mode_batch);
-            ZENMEREXRegistry.setLong(a_key, a_keyPath, "gi_batchSize", (object)gi_batchSize);
-            ZENMEREXRegistry.setBool(a_key, a_keyPath, "gb_mode_autoRun", (object)gb_mode_autoRun);
-            ZENMEREXRegistry.setString(a_key, a_keyPath, "gs_enc_hwassist", (object)gs_enc_hwassist);
-            ZENMEREXRegistry.setBool(a_key, a_keyPath, "gb_enc_h265", (object)gb_enc_h265);
-            ZENMEREXRegistry.setLong(a_key, a_keyPath, "gi_enc_res", (object)gi_enc_res);
-            ZENMEREXRegistry.setLong(a_key, a_keyPath, "gi_enc_quality", (object)gi_enc_quality);
-            ZENMEREXRegistry.setBool(a_key, a_keyPath, "gb_action_deleteOnFinish", (object)gb_action_deleteOnFinish);
-            ZENMEREXRegistry.setBool(a_key, a_keyPath, "gb_monitor_subfolders", (object)gb_monitor_subfolders);
-            ZENMEREXRegistry.setLong(a_key, a_keyPath, "gi_scheduleDelayDefault", (object)gi_scheduleDelayDefault);
-            ZENMEREXRegistry.setBool(a_key, a_keyPath, "gb_scheduleKeepTargetOrphans", (object)gb_scheduleKeepTargetOrphans);
-            ZENMEREXRegistry.setBool(a_key, a_keyPath, "gb_monitor_mp4", (object)gb_monitor_mp4);
-            ZENMEREXRegistry.setBool(a_key, a_keyPath, "gb_monitor_mpg", (object)gb_monitor_mpg);
-            ZENMEREXRegistry.setBool(a_key, a_keyPath, "gb_alarm_freeSpace", (object)gb_alarm_freeSpace);
+            ZENMEREXRegistry.setLong(a_key, a_keyPath, "gl_lastRun", gl_lastrun);
+            ZENMEREXRegistry.setLong(a_key, a_keyPath, "gl_powerOnHours", gl_powerOnHours);
+            ZENMEREXRegistry.setLong(a_key, a_keyPath, "gl_powerCycleCount", gl_powerCycleCount);
+            ZENMEREXRegistry.setLong(a_key, a_keyPath, "gl_encodeHours", gl_encodeHours);
+            ZENMEREXRegistry.setLong(a_key, a_keyPath, "gl_recordHours", gl_recordHours);
+            ZENMEREXRegistry.setLong(a_key, a_keyPath, "gl_serviceInterval", gl_serviceInterval);
+            ZENMEREXRegistry.setLong(a_key, a_keyPath, "gl_lastService", gl_lastService);
+            ZENMEREXRegistry.setString(a_key, a_keyPath, "gs_logoImage", gs_logoImage);
+            ZENMEREXRegistry.setString(a_key, a_keyPath, "gs_monitorFolder", gs_monitorFolder);
+            ZENMEREXRegistry.setString(a_key, a_keyPath, "gs_targetFolder", gs_targetFolder);
+            ZENMEREXRegistry.setBool(a_key, a_keyPath, "gb_log_enable", gb_log_enable);
+            ZENMEREXRegistry.setBool(a_key, a_keyPath, "gb_log_all", gb_log_all);
+            ZENMEREXRegistry.setBool(a_key, a_keyPath, "gb_mode_transcode", gb_mode_transcode);
+            ZENMEREXRegistry.setBool(a_key, a_keyPath, "gb_mode_batch", gb_mode_batch);
+            ZENMEREXRegistry.setLong(a_key, a_keyPath, "gi_batchSize", gi_batchSize);
+            ZENMEREXRegistry.setBool(a_key, a_keyPath, "gb_mode_autoRun", gb_mode_autoRun);
+            ZENMEREXRegistry.setString(a_key, a_keyPath, "gs_enc_hwassist", gs_enc_hwassist);
+            ZENMEREXRegistry.setBool(a_key, a_keyPath, "gb_enc_h265", gb_enc_h265);
+            ZENMEREXRegistry.setLong(a_key, a_keyPath, "gi_enc_res", gi_enc_res);
+            ZENMEREXRegistry.setLong(a_key, a_keyPath, "gi_enc_quality", gi_enc_quality);
+            ZENMEREXRegistry.setBool(a_key, a_keyPath, "gb_action_deleteOnFinish", gb_action_deleteOnFinish);
+            ZENMEREXRegistry.setBool(a_key, a_keyPath, "gb_monitor_subfolders", gb_monitor_subfolders);
+            ZENMEREXRegistry.setLong(a_key, a_keyPath, "gi_scheduleDelayDefault", gi_scheduleDelayDefault);
+            ZENMEREXRegistry.setBool(a_key, a_keyPath, "gb_scheduleKeepTargetOrphans", gb_scheduleKeepTargetOrphans);
+            ZENMEREXRegistry.setBool(a_key, a_keyPath, "gb_monitor_mp4", gb_monitor_mp4);
+            ZENMEREXRegistry.setBool(a_key, a_keyPath, "gb_monitor_mpg", gb_monitor_mpg);
+            ZENMEREXRegistry.setBool(a_key, a_keyPath, "gb_alarm_freeSpace", gb_alarm_freeSpace);
             return true;
         }
     }

@@ -244,13 +244,13 @@ namespace TrayCopyAgent
             XmlAttribute attrib = list["src"];
             if (attrib != null)
             {
-                is_srcFilename = attrib.Value.ToString();
+                is_srcFilename = attrib.Value;
             }
 
             attrib = list["srcFolder"];
             if (attrib != null)
             {
-                is_dbf_srcfolder = attrib.Value.ToString();
+                is_dbf_srcfolder = attrib.Value;
                 // The live folder starts equal to the saved one; only a later setter call makes
                 // them differ.
                 is_srcFolder = is_dbf_srcfolder;
@@ -262,7 +262,7 @@ namespace TrayCopyAgent
                 try {
                     // Any integer is cast, including ones that match no named state; such a value
                     // falls through every switch in the probe unchanged.
-                    ie_state = (mediaState) Convert.ToInt32(attrib.Value.ToString());
+                    ie_state = (mediaState) Convert.ToInt32(attrib.Value);
                 }
                 catch
                 {
@@ -275,7 +275,7 @@ namespace TrayCopyAgent
             {
                 try
                 {
-                    il_srcSize = Convert.ToInt64(attrib.Value.ToString());
+                    il_srcSize = Convert.ToInt64(attrib.Value);
                 }
                 catch
                 {
@@ -290,7 +290,7 @@ namespace TrayCopyAgent
                 {
                     // Dates are stored as FILETIME ticks in UTC. A stored "0", written for an
                     // empty filename, loads as 1601-01-01 UTC rather than failing.
-                    ix_srcCreateDate = DateTime.FromFileTimeUtc(Convert.ToInt64(attrib.Value.ToString()));
+                    ix_srcCreateDate = DateTime.FromFileTimeUtc(Convert.ToInt64(attrib.Value));
                 }
                 catch
                 {
@@ -303,7 +303,7 @@ namespace TrayCopyAgent
             {
                 try
                 {
-                    ix_srcUpdateDate = DateTime.FromFileTimeUtc(Convert.ToInt64(attrib.Value.ToString()));
+                    ix_srcUpdateDate = DateTime.FromFileTimeUtc(Convert.ToInt64(attrib.Value));
                 }
                 catch
                 {
@@ -314,13 +314,13 @@ namespace TrayCopyAgent
             attrib = list["tgt"];
             if (attrib != null)
             {
-                is_tgtFilename = attrib.Value.ToString();
+                is_tgtFilename = attrib.Value;
             }
 
             attrib = list["tgtFolder"];
             if (attrib != null)
             {
-                is_dbf_tgtFolder = attrib.Value.ToString();
+                is_dbf_tgtFolder = attrib.Value;
                 is_tgtFolder = is_dbf_tgtFolder;
             }
 
@@ -329,7 +329,7 @@ namespace TrayCopyAgent
             {
                 try
                 {
-                    il_tgtSize = Convert.ToInt64(attrib.Value.ToString());
+                    il_tgtSize = Convert.ToInt64(attrib.Value);
                 }
                 catch
                 {
@@ -342,7 +342,7 @@ namespace TrayCopyAgent
             {
                 try
                 {
-                    ix_tgtCreateDate = DateTime.FromFileTimeUtc(Convert.ToInt64(attrib.Value.ToString()));
+                    ix_tgtCreateDate = DateTime.FromFileTimeUtc(Convert.ToInt64(attrib.Value));
                 }
                 catch
                 {
@@ -355,7 +355,7 @@ namespace TrayCopyAgent
             {
                 try
                 {
-                    ix_tgtUpdateDate = DateTime.FromFileTimeUtc(Convert.ToInt64(attrib.Value.ToString()));
+                    ix_tgtUpdateDate = DateTime.FromFileTimeUtc(Convert.ToInt64(attrib.Value));
                 }
                 catch
                 {
