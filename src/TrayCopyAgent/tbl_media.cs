@@ -401,20 +401,20 @@ namespace TrayCopyAgent
             {
 
             }
-            XmlDocument tZoom1Doc = new XmlDocument();
-            XmlNode tZoom1Node;
+            XmlDocument tMediaDoc = new XmlDocument();
+            XmlNode tMediaNode;
 
-            tZoom1Node = tZoom1Doc.CreateXmlDeclaration("1.0", "UTF-8", null);
-            tZoom1Doc.AppendChild(tZoom1Node);
+            tMediaNode = tMediaDoc.CreateXmlDeclaration("1.0", "UTF-8", null);
+            tMediaDoc.AppendChild(tMediaNode);
 
-            tZoom1Node = tZoom1Doc.CreateElement("mediaList");
-            tZoom1Doc.AppendChild(tZoom1Node);
+            tMediaNode = tMediaDoc.CreateElement("mediaList");
+            tMediaDoc.AppendChild(tMediaNode);
 
-            savemediaToXml(tZoom1Doc, tZoom1Node);
+            savemediaToXml(tMediaDoc, tMediaNode);
 
             try
             {
-                tZoom1Doc.Save(aFile);
+                tMediaDoc.Save(aFile);
                 ib_dirty = false;
             }
             catch
