@@ -37,11 +37,11 @@ namespace TrayCopyAgent
             else
                 Text = String.Format("About {0}", AssemblyTitle);
 
-            // These are literals, so changing the assembly version does not change what the dialog
-            // shows.
-            labelProductName.Text = "Copy Agent";
-            labelProductVersion.Text = "1.2.2";
-            labelProductDate.Text = "20 May 2025";
+            // These come from Options, not from the assembly, so changing the assembly version does
+            // not change what the dialog shows.
+            labelProductName.Text = Options.productName;
+            labelProductVersion.Text = Options.productVersion;
+            labelProductDate.Text = Options.productDate;
             labelVendor.Text = AssemblyCompany;
             labelCopyright.Text = AssemblyCopyright;
         }

@@ -24,7 +24,7 @@ namespace TrayCopyAgent
             AS_RESUBMIT = 0x0002,
             AS_PROCESSING = 0x0004,
             AS_FINISHED = 0x0008,
-            AS_FINISHEDREMOVED = 0x0008 | 0x0010,
+            AS_FINISHEDREMOVED = AS_FINISHED | 0x0010,
             AS_MARKFORREMOVAL = 666,
             AS_PROCESSERROR = 99,
             AS_DELETED = -1
