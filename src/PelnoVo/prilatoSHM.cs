@@ -148,7 +148,7 @@ namespace PelnoVo
         /// Any valid pending message is consumed and cleared. If its id or direction does not
         /// match, it is lost and sDefault is returned.
         /// </summary>
-        public string getString(Int32 messageId, bool bFromPRILATO, string sDefault)
+        public string getString(Int32 messageId, bool bToPRILATO, string sDefault)
         {
             bool bRValidToPRILATO = false;
             Int32 iRMessageId = 0;
@@ -156,7 +156,7 @@ namespace PelnoVo
             string rArg2 = "";
             if (receiveMessage(ref bRValidToPRILATO, ref iRMessageId, ref rArg1, ref rArg2))
             {
-                if (iRMessageId == messageId && bRValidToPRILATO == bFromPRILATO)
+                if (iRMessageId == messageId && bRValidToPRILATO == bToPRILATO)
                     return rArg1;
                 else
                     return sDefault;
@@ -169,14 +169,14 @@ namespace PelnoVo
         /// An empty second argument is sent instead of null, because the writer rejects null
         /// strings.
         /// </summary>
-        public bool setString(Int32 messageId, bool bFromPRILATO, string sString)
+        public bool setString(Int32 messageId, bool bToPRILATO, string sString)
         {
-            return sendMessage(bFromPRILATO, messageId, sString, "");
+            return sendMessage(bToPRILATO, messageId, sString, "");
         }
 
-        public bool setStrings(Int32 messageId, bool bFromPRILATO, string sString1, string sString2)
+        public bool setStrings(Int32 messageId, bool bToPRILATO, string sString1, string sString2)
         {
-            return sendMessage(bFromPRILATO, messageId, sString1, sString2);
+            return sendMessage(bToPRILATO, messageId, sString1, sString2);
         }
 
     }
