@@ -71,8 +71,7 @@ namespace PelnoVo
             Int32 iRequestID = (Int32)reader.ReadInt64();
             string arg1 = reader.ReadString();
             string arg2 = reader.ReadString();
-            long bytesTicks = reader.ReadInt64();
-            DateTime timeStamp = new DateTime(bytesTicks);
+            DateTime timeStamp = new DateTime(reader.ReadInt64());
 
             prilatoMessage msg = new prilatoMessage(bToPRILATO, iRequestID, arg1, arg2);
             msg.bIsValid = bIsValid;

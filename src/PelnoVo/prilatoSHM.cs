@@ -115,7 +115,7 @@ namespace PelnoVo
                         
                     // The whole view is copied out and the stream rewound before parsing, so the
                     // clearMessage that follows writes at offset 0.
-                    int bytesRead = m_MemoryMappedViewStream.Read(buffer, 0, MMF_VIEW_SIZE);
+                    m_MemoryMappedViewStream.Read(buffer, 0, MMF_VIEW_SIZE);
                     m_MemoryMappedViewStream.Seek(0, System.IO.SeekOrigin.Begin);
 
                     MemoryStream prilatoMsgStream = new MemoryStream(buffer);
