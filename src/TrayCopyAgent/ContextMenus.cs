@@ -44,8 +44,8 @@ namespace TrayCopyAgent
             runMenuItem.Image = Properties.Resources.CopyRun_48px;
             contextMenuStrip.Items.Add(runMenuItem);
 
-            ToolStripSeparator runSep1 = new ToolStripSeparator();
-            contextMenuStrip.Items.Add(runSep1);
+            ToolStripSeparator runSep = new ToolStripSeparator();
+            contextMenuStrip.Items.Add(runSep);
 
             // Show
             ToolStripMenuItem showMenuItem = new ToolStripMenuItem();
@@ -72,8 +72,8 @@ namespace TrayCopyAgent
             stopMenuItem.Image = Properties.Resources.CopyStop2_32px;
             contextMenuStrip.Items.Add(stopMenuItem);
 
-            ToolStripSeparator sep1 = new ToolStripSeparator();
-            contextMenuStrip.Items.Add(sep1);
+            ToolStripSeparator stopSep = new ToolStripSeparator();
+            contextMenuStrip.Items.Add(stopSep);
 
             // Configure
             ToolStripMenuItem configureMenu = new ToolStripMenuItem();
@@ -82,8 +82,8 @@ namespace TrayCopyAgent
             configureMenu.Image = Properties.Resources.Configure_32px;
             contextMenuStrip.Items.Add(configureMenu);
 
-            ToolStripSeparator sep2 = new ToolStripSeparator();
-            contextMenuStrip.Items.Add(sep2);
+            ToolStripSeparator configureSep = new ToolStripSeparator();
+            contextMenuStrip.Items.Add(configureSep);
 
             // About
             ToolStripMenuItem aboutBoxMenu = new ToolStripMenuItem();
@@ -93,8 +93,8 @@ namespace TrayCopyAgent
             contextMenuStrip.Items.Add(aboutBoxMenu);
 
 
-            ToolStripSeparator sep4 = new ToolStripSeparator();
-            contextMenuStrip.Items.Add(sep4);
+            ToolStripSeparator aboutSep = new ToolStripSeparator();
+            contextMenuStrip.Items.Add(aboutSep);
 
             // Exit
             ToolStripMenuItem exitMenuItem = new ToolStripMenuItem();
